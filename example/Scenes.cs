@@ -151,7 +151,7 @@ public static class Scenes
         player.damping = 2;
         player.handling = 90;
         player.strength = 6;
-        player.kickPower = 10;
+        player.kickPower = 15;
         var animator = Obj("Animator", player.transform);
         animator.AddComponent<PlayerAnimationEvents>();
         player.animator = animator.AddComponent<Animator>();

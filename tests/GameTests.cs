@@ -145,6 +145,126 @@ public class GameTests
     }
 
     [Fact]
+    public void Kick_PushesAnNpcInReachOnly_ItDriftsIntoTheWallAndWrecks()
+    {
+        Start("game");
+        var player = Player.instance;
+        var npc = NPCManager.instance.npcList[0];
+        // Riding beside the player, to the end of the start piece.
+        npc.nextPoint = player.currentWaypoint.nextPoints[0];
+        npc.nextPosition = npc.nextPoint.transform.position;
+        npc.transform.position = player.transform.position + player.transform.right * 5;
+        Assert.DoesNotContain("KICK_Impact", Output(() => Host.Step(1, "Fire2")));
+        Assert.Equal(0f, npc.velocity.x);
+
+        npc.transform.position = player.transform.position + player.transform.right * 2;
+        Host.Step(1);
+        var heard = Output(() => Host.Step(1, "Fire2"));
+        Assert.Contains("[sound] KICK_Swing", heard);
+        Assert.Contains("[sound] KICK_Impact", heard);
+        Assert.InRange(npc.velocity.x, 0.9f * player.kickPower, player.kickPower);
+
+        Host.Step(100);
+        Assert.DoesNotContain(npc, NPCManager.instance.npcList);
+    }
+
+    [Fact]
+    public void Crash_SoftHitHolds_HardHitThrowsTheRiderAndFails()
+    {
+        Start("game");
+        var player = Player.instance;
+        var bike = player.GetComponent<Rigidbody>();
+        player.transform.rotation = Quaternion.Euler(0, 90, 0);
+        player.maxSpeed = 3;
+        Host.Step(150, "Vertical");
+        Assert.True(player.transform.position.x > 22);
+        Assert.Equal(GameState.Playing, GameManager.instance.gameState);
+
+        player.transform.position = new Vector3(12, 0, 10);
+        player.transform.rotation = Quaternion.Euler(0, 60, 0);
+        player.maxSpeed = 30;
+        var heard = Output(() => StepUntil(() => GameManager.instance.gameState == GameState.GameOver));
+        Assert.Contains("[sound] IMPACT_Generic_13 volume 0.80", heard);
+        Assert.True(bike.useGravity && bike.velocity.magnitude > 1);
+        var head = Camera.main.GetComponent<TPSCamera>().target;
+        Assert.Equal("Head", head.name);
+        Assert.Equal(Quaternion.Euler(0, 20, 0), head.localRotation);
+        Assert.All(head.parent.GetComponentsInChildren<Rigidbody>(), rb => Near(bike.velocity, rb.velocity));
+
+        var failed = UI.instance.failedCanvas;
+        Assert.False(failed.isVisible);
+        Host.Step(10);
+        Assert.True(failed.isVisible);
+        Host.Step(20);
+        Assert.Equal(1f, failed.GetComponent<CanvasGroup>().alpha);
+        Assert.True(player.rider == null);
+        Assert.False(UI.instance.goalCanvas.isVisible);
+    }
+
+    [Fact]
+    public void Crash_NpcLeavesTheList_PropsPastMaxPropsGoOldestFirst()
+    {
+        Start("game");
+        var config = GameConfig.instance;
+        int maxProps = config.maxProps;
+        config.maxProps = 2;
+        try
+        {
+            var npcs = NPCManager.instance.npcList.ToList();
+            npcs[0].OnCrashed();
+            npcs[1].OnCrashed();
+            Host.Step(1);
+            Assert.Equal(3, NPCManager.instance.npcList.Count);
+            Assert.True(npcs[0] == null);
+            Assert.True(npcs[1] != null);
+            Assert.Single(UnityEngine.Object.FindObjectsOfType<Rigidbody>(), rb => rb.name == "Head");
+        }
+        finally
+        {
+            config.maxProps = maxProps;
+        }
+    }
+
+    [Fact]
+    public void Goal_TriggerClearsTheGame_ALaterCrashKeepsIt()
+    {
+        Start("game");
+        var goal = UnityEngine.Object.FindObjectsOfType<GoalTrigger>()[0].transform.parent;
+        var player = Player.instance;
+        player.transform.position = goal.TransformPoint(new Vector3(16, 0, 16));
+        player.transform.rotation = goal.rotation;
+        StepUntil(() => GameManager.instance.gameState == GameState.GameClear);
+        StepUntil(() => player.rider == null);
+        Host.Step(30);
+        Assert.Equal(GameState.GameClear, GameManager.instance.gameState);
+        Assert.True(UI.instance.goalCanvas.isVisible);
+        Assert.False(UI.instance.failedCanvas.isVisible);
+    }
+
+    [Fact]
+    public void Restart_AKeyPastASecondReloadsTheGame_EscapeQuits()
+    {
+        Start("game");
+        var manager = GameManager.instance;
+        var player = Player.instance;
+        player.OnCrashed();
+        Host.Step(25, "Space");
+        Assert.Same(player, Player.instance);
+
+        Host.Step(30);
+        Host.Step(1, "Space");
+        Assert.True(player == null);
+        Assert.True(Player.instance != null);
+        Assert.Same(manager, GameManager.instance);
+        Assert.Equal(GameState.Playing, manager.gameState);
+        Host.Step(1);
+        Assert.True(Player.instance.currentRoad != null);
+
+        Host.Step(1, "Escape");
+        Assert.True(Host.quitting);
+    }
+
+    [Fact]
     public void Basics_CubesMoveByTheOffsetAndBackForever()
     {
         Start("Basics");
