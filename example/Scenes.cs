@@ -139,7 +139,7 @@ public static class Scenes
 
         var npc = Bike<NPCBike>("NPCBike", prefabs, ragdoll);
         npc.handling = 180;
-        npc.strength = 5;
+        npc.strength = 12;
         var npcs = new GameObject("NPCManager").AddComponent<NPCManager>();
         npcs.npcPrefab = npc.gameObject;
 
@@ -151,7 +151,7 @@ public static class Scenes
         player.damping = 2;
         player.handling = 90;
         player.strength = 6;
-        player.kickPower = 15;
+        player.kickPower = 25;
         var animator = Obj("Animator", player.transform);
         animator.AddComponent<PlayerAnimationEvents>();
         player.animator = animator.AddComponent<Animator>();
