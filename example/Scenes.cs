@@ -138,7 +138,7 @@ public static class Scenes
         generator.goalRoadPrefab = goal.gameObject;
 
         var npc = Bike<NPCBike>("NPCBike", prefabs, ragdoll);
-        npc.handling = 180;
+        npc.handling = 360;
         npc.strength = 12;
         var npcs = new GameObject("NPCManager").AddComponent<NPCManager>();
         npcs.npcPrefab = npc.gameObject;
@@ -150,7 +150,7 @@ public static class Scenes
         player.accelerlation = 10;
         player.damping = 2;
         player.handling = 90;
-        player.strength = 6;
+        player.strength = 10;
         player.kickPower = 25;
         var animator = Obj("Animator", player.transform);
         animator.AddComponent<PlayerAnimationEvents>();
