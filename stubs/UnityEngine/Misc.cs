@@ -14,7 +14,7 @@ namespace UnityEngine
         public static float time { get; internal set; }
     }
 
-    public enum KeyCode { F, Escape, Space }
+    public enum KeyCode { F, Escape }
 
     /// <summary>The state is set by the host each frame.</summary>
     public static class Input
@@ -112,7 +112,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => Console.WriteLine(message);
         public static void LogError(object message) => Console.Error.WriteLine(message);
         // Editor-only drawing: nothing to do without the editor.
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
