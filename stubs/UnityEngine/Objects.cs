@@ -39,7 +39,7 @@ namespace UnityEngine
         public static T Instantiate<T>(T original) where T : Object
         {
             var map = new Dictionary<Object, Object>();
-            var root = Clone(((original as Component)?.gameObject ?? original as GameObject).transform, map);
+            var root = Clone((original as GameObject).transform, map);
             foreach (var pair in map)
             {
                 if (pair.Key is not Component) continue;
