@@ -39,6 +39,11 @@ public class NPCGroup
                 // どこかのポイントへの移動命令を出す
                 npc.nextPoint = waypoint.nextPoints[0];
             }
+            else
+            {
+                // The last waypoint has no next point, so the bike heads for the waypoint itself.
+                npc.nextPoint = waypoint;
+            }
 
             // デフォルト位置はポイントからのランダム
             var rnd = Random.insideUnitCircle * waypoint.radius;

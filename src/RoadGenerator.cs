@@ -76,11 +76,11 @@ public class RoadGenerator : MonoBehaviour
 	// Update is called once per frame
 	void Update()
 	{
-		// The last road has no following road to look ahead to, so the counter stops at roadCount
-		// - 1.
-		if (currentRunningRoad < roadCount - 1)
+		// The last road has no following road to look ahead to, so the counter stops at the last
+		// placed road.
+		if (currentRunningRoad < roads.Count - 1)
 		{
-			var nextWaypoint = roads[currentRunningRoad + 1].wayPointA;
+			var nextWaypoint = roads[currentRunningRoad + 1].startWayPoint;
 
 			float distance = Vector3.Distance(player.transform.position, nextWaypoint.transform.position);
 
@@ -151,9 +151,9 @@ public class RoadGenerator : MonoBehaviour
 
 			if (generateFailed)
 			{
-				// Backtrack by removing up to three of the most recent roads and freeing their
-				// grid cells, so the chain can take a different turn.
-				int min = Mathf.Min(roads.Count, 3);
+				// Backtrack by removing up to three of the most recent roads, never the Start road,
+				// and freeing their grid cells, so the chain can take a different turn.
+				int min = Mathf.Min(roads.Count - 1, 3);
 
 				for (int k = 0; k < min; k++)
 				{
@@ -173,8 +173,6 @@ public class RoadGenerator : MonoBehaviour
 				// after the removed ones are rebuilt.
 				i--;
 
-				// This throws if the Start road itself was removed, which happens when fewer than
-				// three roads exist at a failure.
 				lastRoad = roads[roads.Count - 1];
 				// Unlinks the now-last road's end so that Append will accept a new road, which it
 				// refuses while the end waypoint has successors.

@@ -23,13 +23,13 @@ public class GameTests
         Host.Step(1);
     }
 
-    static string Output(Action run)
+    static string Output(Action run, bool errors = false)
     {
-        var old = Console.Out;
+        var old = errors ? Console.Error : Console.Out;
         var writer = new StringWriter();
-        Console.SetOut(writer);
+        if (errors) Console.SetError(writer); else Console.SetOut(writer);
         try { run(); }
-        finally { Console.SetOut(old); }
+        finally { if (errors) Console.SetError(old); else Console.SetOut(old); }
         return writer.ToString();
     }
 
@@ -98,6 +98,13 @@ public class GameTests
 
         var near = generator.GetNearWaypoint(100);
         Assert.Equal(along.Values.Min(d => Math.Abs(d - 100)), Math.Abs(along[near] - 100), 3);
+
+        // A goal that can only overlap the start piece fails every try: the start stays, the course ends there.
+        Host.Load("game");
+        RoadGenerator.instance.roadCount = 2;
+        RoadGenerator.instance.goalRoadPrefab.GetComponent<Road>().connections[0].localPosition = new Vector3(16, 0, 32);
+        Assert.Equal("FAIL" + Environment.NewLine, Output(() => Host.Step(10), errors: true));
+        Assert.Same(UnityEngine.Object.FindObjectsOfType<Road>().Single(), Player.instance.currentRoad);
     }
 
     [Fact]
@@ -142,6 +149,13 @@ public class GameTests
         Assert.InRange(2 * manager.groupSpacing - Player.instance.roadPosition, manager.spawnDistance - 1, manager.spawnDistance);
         Host.Step(100);
         Assert.All(first, n => Assert.DoesNotContain(n.nextPoint, targets));
+
+        // The course's last waypoint has no next point: a group spawned there heads for it.
+        var last = spawn;
+        while (last.nextPoints.Count > 0) last = last.nextPoints[0];
+        var group = new NPCGroup();
+        group.Spawn(manager.npcPrefab, last);
+        Assert.All(group.npcList, n => Assert.Same(last, n.nextPoint));
     }
 
     [Fact]
