@@ -143,8 +143,8 @@ public class Bike : MonoBehaviour
             if (tag == "Player")
             {
                 // ラグドールの頭部を探す
-                Transform[] con = r.GetComponentsInChildren<Transform>();
-                foreach (Transform obj in con)
+                Transform[] bones = r.GetComponentsInChildren<Transform>();
+                foreach (Transform obj in bones)
                 {
                     // 頭部を探す
                     if (obj.name == "Head")

@@ -18,7 +18,7 @@ public class NPCGroup
     /// <summary>
     /// NPCのスポーン
     /// </summary>
-    public void Spawn(GameObject prefabs, Waypoint waypoint)
+    public void Spawn(GameObject prefab, Waypoint waypoint)
     {
         // Spawns once per group. A null waypoint leaves it unspawned for a later try.
         if (waypoint == null || isSpawnd) return;
@@ -27,7 +27,7 @@ public class NPCGroup
         for (int i = 0; i < 5; i++)
         {
             // バイク生成
-            var obj = GameObject.Instantiate(prefabs);
+            var obj = GameObject.Instantiate(prefab);
 
             // Waypointの設定
             var npc = obj.GetComponent<NPCBike>();

@@ -14,13 +14,13 @@ public class Ragdoll
 
             var dict = new Dictionary<string, Transform>();
 
-            var con = source.GetComponentsInChildren<Transform>();
-            for (int i = 0; i < con.Length; i++)
+            var bones = source.GetComponentsInChildren<Transform>();
+            for (int i = 0; i < bones.Length; i++)
             {
                 // With duplicate bone names, the first in hierarchy order wins.
-                if (!dict.ContainsKey(con[i].name)) // 例外対策
+                if (!dict.ContainsKey(bones[i].name)) // 例外対策
                 {
-                    dict.Add(con[i].name, con[i]);
+                    dict.Add(bones[i].name, bones[i]);
                 }
             }
 

@@ -245,12 +245,12 @@ public class RoadGenerator : MonoBehaviour
 			// the entry can be snapped onto the previous exit.
 			Vector3 diff = newRoad.transform.position - newRoad.connections[randomConnection].transform.position;
 
-			Quaternion rr = Quaternion.Inverse(newRoad.connections[randomConnection].rotation) * newRoad.transform.rotation;
+			Quaternion relativeRotation = Quaternion.Inverse(newRoad.connections[randomConnection].rotation) * newRoad.transform.rotation;
 
 			newRoad.transform.position = lastRoad.nextConnection.transform.position;
 			// The entry is turned 180 degrees so that it faces the previous road's exit instead of
 			// facing the same way.
-			newRoad.transform.rotation = rr * Quaternion.Euler(0, 180, 0) * lastRoad.nextConnection.transform.rotation;
+			newRoad.transform.rotation = relativeRotation * Quaternion.Euler(0, 180, 0) * lastRoad.nextConnection.transform.rotation;
 			diff = newRoad.transform.rotation * diff;
 
 			newRoad.transform.position += diff;
