@@ -160,7 +160,7 @@ public class Bike : MonoBehaviour
             // DisableDistanceObjectを管理するオブジェクトへ渡す
             DynamicObjectManager.instance.AddProp(transform);
             // The wreck and ragdoll are handed over only when a ragdoll was made.
-            DynamicObjectManager.instance.AddProp(r.transform);
+            DynamicObjectManager.instance.AddProp(r);
         }
 
         // 衝撃SE

@@ -19,8 +19,7 @@ public class TPSCamera : MonoBehaviour
 	// Update is called once per frame
 	void LateUpdate()
 	{
-		Quaternion r = target.rotation;
-        Vector3 angles = r.eulerAngles;
+        Vector3 angles = target.rotation.eulerAngles;
 
         // The difference between the wanted yaw and the current yaw, wrapped into -180..180 so
         // that the curve is sampled by the shortest turn.
