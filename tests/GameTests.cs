@@ -25,11 +25,11 @@ public class GameTests
 
     static string Output(Action run, bool errors = false)
     {
-        var old = errors ? Console.Error : Console.Out;
+        var (oldOut, oldError) = (Console.Out, Console.Error);
         var writer = new StringWriter();
         if (errors) Console.SetError(writer); else Console.SetOut(writer);
         try { run(); }
-        finally { if (errors) Console.SetError(old); else Console.SetOut(old); }
+        finally { Console.SetOut(oldOut); Console.SetError(oldError); }
         return writer.ToString();
     }
 
